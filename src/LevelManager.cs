@@ -168,6 +168,8 @@ public class LevelManager : Singleton<LevelManager>
     }
     public void OnComplete()
     {
+        SingletonDDOL<GameManager>.instance.runStats.endTime = Time.time;
+
         if (SingletonDDOL<GameManager>.instance.isOnSpeedRunMode)
         {
             // A speed run is marked complete only after the final level, not after each level.

@@ -207,7 +207,7 @@ public class Unit : MonoBehaviour
         unitData.bumpCount++;
         // Capped at maxBumpsMultiplier (3 by default), so repeated bumps grow the impulse only up
         // to that factor.
-        unitData.bumpCount = Mathf.Clamp(unitData.bumpCount + 1, 0, unitInfo.maxBumpsMultiplier);
+        unitData.bumpCount = Mathf.Clamp(unitData.bumpCount, 0, unitInfo.maxBumpsMultiplier);
 
         // Directional bounce multiplier
         float bounceMultiplier = Mathf.Sign(Vector2.Dot(transform.up, collision.contacts[0].normal));

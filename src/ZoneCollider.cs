@@ -27,6 +27,10 @@ public class ZoneCollider : MonoBehaviour
         if (collision.gameObject.layer == LayerMask.NameToLayer("Unit"))
         {
             cameraMovement.SetCameraLocation(isEndZone, cameraMoveLocation, cameraSize);
+
+            // Only on entering, so the level completes once.
+            if (isEndZone)
+                LevelManager.instance.InvokeComplete();
         }
     }
 

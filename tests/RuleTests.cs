@@ -1,0 +1,80 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using static Session;
+
+/// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+public class RuleTests
+{
+    private static readonly string[] level1 = { "click Levels", "click Level1" };
+
+    private static int[] BumpsBetweenShows(string output) =>
+        Regex.Split(output, "^scene", RegexOptions.Multiline).SkipLast(1).Select(part => Regex.Matches(part, "plays Bump").Count).ToArray();
+
+    [Fact]
+    public void MissingOrUnreadableSettingsGiveTheDefaults()
+    {
+        var unreadable = new Session { SettingsFile = "{\"Settings\": {\"rotateSpeed\": \"fast\"}}" };
+        string[] outputs = { new Session().Run("click Settings", "click Gameplay", "show"), unreadable.Run("click Settings", "click Gameplay", "show") };
+
+        foreach (string output in outputs)
+        {
+            Assert.Contains("mixer music 10 sfx 10", output);
+            Assert.EndsWith("value 3", Shown(output, "RotateSpeed").Single());
+            Assert.EndsWith("value 6 locked", Shown(output, "FOV").Single());
+        }
+    }
+
+    [Fact]
+    public void BumpCooldownsSpaceTheBouncesOfAHeldContact()
+    {
+        string output = new Session().Run(level1.Concat(new[] { "show", "touch BumperBottom Ground 0 1", "frames 19", "show" }).ToArray());
+
+        Assert.Equal(new[] { 0, 4 }, BumpsBetweenShows(output));
+    }
+
+    [Fact]
+    public void IceBouncesOnlySquareHitsAndNotWhileOnIce()
+    {
+        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 26", "key d up", "frames 30", "show",
+            "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "key a down", "frames 26", "key a up", "show",
+            "touch BumperBottom Ice 0 1", "frames 2", "untouch BumperBottom Ice", "frames 10", "show",
+            "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "frames 60", "show",
+            "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "show" }).ToArray());
+
+        Assert.Equal(new[] { 0, 0, 1, 0, 1 }, BumpsBetweenShows(output));
+    }
+
+    [Fact]
+    public void JetsStayOnWhileEitherIsInWater()
+    {
+        string output = new Session().Run(level1.Concat(new[] { "enter JetBottom Water", "enter JetTop Water", "frames 2", "exit JetBottom Water", "frames 2", "show",
+            "exit JetTop Water", "frames 2", "show" }).ToArray());
+
+        string[] unit = Shown(output, "Unit");
+        Assert.EndsWith("gravity 0 drag 0.5", unit[0]);
+        Assert.Single(Shown(output, "JetTopFlame"));
+        Assert.EndsWith("gravity 1 drag 0.1", unit[1]);
+    }
+
+    [Fact]
+    public void NextLevelOnTheLastLevelReplaysIt()
+    {
+        string output = new Session().Run("click Levels", "click Level2", "enter Side EndZone", "frames 2", "show", "click NextLevel", "frames 2", "show");
+
+        Assert.Equal(new[] { "scene 3", "scene 3" }, output.Split('\n').Where(line => line.StartsWith("scene")).Select(line => line.Substring(0, 7)));
+        Assert.Single(Shown(output, "RunStatsPanel"));
+        Assert.Contains("trigger Reset", output);
+    }
+
+    [Fact]
+    public void WrongCommandsAndNamesAreHarmless()
+    {
+        string output = new Session().Run("jump", "click Nothing", "set Levels 3", "key", "click Levels", "show");
+
+        Assert.Contains("unknown command: jump", output);
+        Assert.Contains("click Nothing: no active Button named Nothing", output);
+        Assert.Contains("set Levels 3: no active Toggle named Levels", output);
+        Assert.Single(Shown(output, "LevelSelect"));
+    }
+}
