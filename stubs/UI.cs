@@ -36,18 +36,18 @@ namespace UnityEngine.UI
         public readonly UnityEvent onClick = new();
     }
 
-    public class Slider : Selectable
+    /// <summary>A control whose value fires onValueChanged when it changes.</summary>
+    public class ValueControl<T> : Selectable
     {
-        private float current;
-        public readonly UnityEvent<float> onValueChanged = new();
+        private T current;
+        public readonly UnityEvent<T> onValueChanged = new();
 
-        /// <summary>Fires onValueChanged when the value changes.</summary>
-        public float value
+        protected T Value
         {
             get => current;
             set
             {
-                if (current == value)
+                if (EqualityComparer<T>.Default.Equals(current, value))
                     return;
                 current = value;
                 onValueChanged.Invoke(value);
@@ -55,22 +55,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Slider : ValueControl<float>
     {
-        private bool current;
-        public readonly UnityEvent<bool> onValueChanged = new();
+        public float value { get => Value; set => Value = value; }
+    }
 
-        public bool isOn
-        {
-            get => current;
-            set
-            {
-                if (current == value)
-                    return;
-                current = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+    public class Toggle : ValueControl<bool>
+    {
+        public bool isOn { get => Value; set => Value = value; }
     }
 
     public class Image : Component

@@ -152,18 +152,20 @@ public class JobTests
     [Fact]
     public void RestartPutsTheUnitBackAndClearsTheRun()
     {
-        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 9", "key d up", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "enter Side EndZone", "frames 10",
-            "key r down", "key r up", "show", "frames 10", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "frames 20", "key escape down", "key escape up", "key escape down", "key escape up", "key r down", "key r up", "show" }).ToArray());
+        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 9", "key d up", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground",
+            "enter Side EndZone", "frames 10", "key escape down", "key escape up", "key r down", "key r up", "show",
+            "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "show", "frames 60", "enter Side EndZone", "frames 2", "show" }).ToArray());
 
         string[] unit = Shown(output, "Unit");
         Assert.Equal(0, Angle(unit[0]));
         Assert.InRange(Vector(unit[0], "Unit").y, -0.05f, 0);
         Assert.InRange(Vector(unit[0], "velocity").y, -0.4f, 0);
-        Assert.Empty(Shown(output, "RunStatsPanel"));
+        Assert.Contains("timeScale 1", output.Split('\n').First(line => line.StartsWith("scene")));
         Assert.Contains("EndFace animator: trigger Reset", output);
+        // The multiplier is back to 1, so the next hit pushes with 2 bump powers; three frames of gravity pass.
+        Assert.Equal(4, Vector(unit[1], "velocity").y - Vector(unit[0], "velocity").y + 3 * 9.81f * 0.02f, 1);
         Assert.DoesNotContain("trigger Start", output);
-        Assert.Contains("Sfx2 plays Bump", output);
-        Assert.Contains("timeScale 1", output.Split('\n').Last(line => line.StartsWith("scene")));
+        Assert.EndsWith("text \"0\"", Shown(output, "PauseCount").Single());
     }
 
     [Fact]
@@ -172,6 +174,7 @@ public class JobTests
         string output = new Session().Run(level1.Concat(new[] { "frames 10", "enter Side EndZone", "frames 2", "enter BumperTop EndZone", "touch BumperBottom Ground 0 1", "show", "frames 48", "show", "click NextLevel", "frames 2", "show", "enter Side EndZone", "frames 2", "click StatsMenu", "show" }).ToArray());
 
         int[] shows = Regex.Matches(output, "^scene", RegexOptions.Multiline).Select(m => m.Index).ToArray();
+        Assert.Contains("cursor True", output.Substring(shows[0], 60));
         Assert.Single(Regex.Matches(output.Substring(0, shows[1]), "reset Reset"));
         Assert.DoesNotContain("plays Bump", output);
         string[] time = Shown(output, "RunTime");
@@ -187,7 +190,7 @@ public class JobTests
     public void SpeedRunChainsTheLevelsOnOneClock()
     {
         string output = new Session().Run("click SpeedRun", "frames 10", "enter Side EndZone", "frames 10", "show", "key r down", "key r up", "frames 10", "show",
-            "enter Side EndZone", "frames 10", "enter Side EndZone", "frames 2", "show", "click StatsMenu", "click Levels", "click Level1", "enter Side EndZone", "frames 2", "show");
+            "enter Side EndZone", "frames 10", "enter Side EndZone", "frames 2", "show", "click StatsMenu", "click Levels", "click Level1", "show", "enter Side EndZone", "frames 2", "show");
 
         string[] scene = output.Split('\n').Where(line => line.StartsWith("scene")).ToArray();
         Assert.StartsWith("scene 3", scene[0]);
@@ -196,7 +199,7 @@ public class JobTests
         string[] time = Shown(output, "RunTime");
         Assert.Equal(2, time.Length);
         Assert.EndsWith("text \"0.48\"", time[0]);
-        Assert.EndsWith("text \"0.02\"", time[1]);
+        Assert.EndsWith("text \"0.04\"", time[1]);
     }
 
     [Fact]
@@ -212,6 +215,7 @@ public class JobTests
         Assert.EndsWith("colour RGBA(0.713, 0.990, 0.990, 1.000)", Shown(output, "BumperTop").Single());
         Assert.EndsWith("colour RGBA(0.713, 0.990, 0.990, 1.000)", Shown(output, "BumperHueKnob").Single());
         Assert.EndsWith("value 4", Shown(output, "FOV").Single());
+        Assert.EndsWith("value 12 locked", Shown(output, "RotateSpeed").Single());
         Assert.Contains("\"musicVolume\": -80", saved);
         Assert.Contains("\"rotateSpeed\": 9", saved);
         Assert.Contains("\"useCursorRotation\": true", saved);
@@ -256,10 +260,12 @@ public class JobTests
     public void TimerShowsTheRunTimeWhileItIsOn()
     {
         var game = new Session { SettingsFile = "{\"Settings\": {\"showTimer\": true}}" };
-        string on = game.Run(level1.Concat(new[] { "frames 50", "show" }).ToArray());
+        string on = game.Run(level1.Concat(new[] { "frames 50", "show", "enter Side EndZone", "frames 50", "show" }).ToArray());
         string off = new Session().Run(level1.Concat(new[] { "frames 49", "show" }).ToArray());
 
-        Assert.EndsWith("text \"1.00\"", Shown(on, "Timer").Single());
+        string[] timer = Shown(on, "Timer");
+        Assert.EndsWith("text \"1.00\"", timer[0]);
+        Assert.EndsWith("text \"1.04\"", timer[1]);
         Assert.Empty(Shown(off, "Timer"));
     }
 }

@@ -9,7 +9,7 @@ public class RuleTests
     private static readonly string[] level1 = { "click Levels", "click Level1" };
 
     private static int[] BumpsBetweenShows(string output) =>
-        Regex.Split(output, "^scene", RegexOptions.Multiline).SkipLast(1).Select(part => Regex.Matches(part, "plays Bump").Count).ToArray();
+        Regex.Split(output, "^scene", RegexOptions.Multiline).SkipLast(1).Select(part => Regex.Matches(part, @"Sfx\d plays").Count).ToArray();
 
     [Fact]
     public void MissingOrUnreadableSettingsGiveTheDefaults()
@@ -28,16 +28,18 @@ public class RuleTests
     [Fact]
     public void BumpCooldownsSpaceTheBouncesOfAHeldContact()
     {
-        string output = new Session().Run(level1.Concat(new[] { "show", "touch BumperBottom Ground 0 1", "frames 19", "show" }).ToArray());
+        string output = new Session().Run(level1.Concat(new[] { "frames 50", "show", "touch BumperBottom Ground 0 1", "frames 19", "untouch BumperBottom Ground", "show",
+            "frames 10", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "touch BumperTop Ice 0 -1", "untouch BumperTop Ice", "show" }).ToArray());
 
-        Assert.Equal(new[] { 0, 4 }, BumpsBetweenShows(output));
+        // The same collider waits 0.1 s, any other 0.05 s.
+        Assert.Equal(new[] { 0, 4, 1 }, BumpsBetweenShows(output));
     }
 
     [Fact]
     public void IceBouncesOnlySquareHitsAndNotWhileOnIce()
     {
-        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 26", "key d up", "frames 30", "show",
-            "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "key a down", "frames 26", "key a up", "show",
+        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 22", "key d up", "frames 30", "show",
+            "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "key a down", "frames 22", "key a up", "show",
             "touch BumperBottom Ice 0 1", "frames 2", "untouch BumperBottom Ice", "frames 10", "show",
             "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "frames 60", "show",
             "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "show" }).ToArray());
