@@ -6,8 +6,6 @@ using static Session;
 /// <summary>One test a job of shared/PLAN.md, each through the start on typed commands.</summary>
 public class JobTests
 {
-    private static readonly string[] level1 = { "click Levels", "click Level1" };
-
     [Fact]
     public void StartOpensTheMenuWithTheSavedSettings()
     {
@@ -37,10 +35,10 @@ public class JobTests
     [Fact]
     public void LevelSelectStartsALevel()
     {
-        string output = new Session().Run(level1.Append("show").ToArray());
+        string output = new Session().PlayLevel1("show");
 
         Assert.Contains("Music plays Level1Music", output);
-        Assert.Matches("^scene 2 time [0-9.]+ timeScale 1 cursor False", output.Split('\n').Single(line => line.StartsWith("scene")));
+        Assert.Matches("^scene 2 time [0-9.]+ timeScale 1 cursor False", Scenes(output).Single());
         (float x, float y) = Vector(Shown(output, "Unit").Single(), "Unit");
         Assert.Equal(0, x);
         Assert.InRange(y, -0.05f, 0);
@@ -50,9 +48,9 @@ public class JobTests
     [Fact]
     public void KeysAndPointerTurnTheUnit()
     {
-        string keys = new Session().Run(level1.Concat(new[] { "key d down", "frames 9", "key d up", "show" }).ToArray());
+        string keys = new Session().PlayLevel1("key d down", "frames 9", "key d up", "show");
         var cursor = new Session { SettingsFile = "{\"Settings\": {\"useCursorRotation\": true}}" };
-        string pointer = cursor.Run(level1.Concat(new[] { "mouse 1920 540", "show" }).ToArray());
+        string pointer = cursor.PlayLevel1("mouse 1920 540", "show");
 
         Assert.Equal(-30, Angle(Shown(keys, "Unit").Single()));
         Assert.InRange(Angle(Shown(pointer, "Unit").Single()), -90.5f, -89.5f);
@@ -64,7 +62,7 @@ public class JobTests
     {
         string[] bump = { "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "frames 5", "show" };
         string[] edge = { "touch Side Ground 1 0", "untouch Side Ground", "frames 5", "show" };
-        string output = new Session().Run(level1.Append("show").Concat(bump).Concat(bump).Concat(bump).Concat(edge).Concat(bump).ToArray());
+        string output = new Session().PlayLevel1(new[] { "show" }.Concat(bump).Concat(bump).Concat(bump).Concat(edge).Concat(bump).ToArray());
 
         var velocities = Shown(output, "Unit").Select(line => Vector(line, "velocity")).ToArray();
         // Eight frames of gravity pass between two shows.
@@ -78,7 +76,7 @@ public class JobTests
     [Fact]
     public void IcePushesATiltedUnitAlongItself()
     {
-        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 9", "key d up", "show", "touch Side Ice 0 1", "frames 5", "show" }).ToArray());
+        string output = new Session().PlayLevel1("key d down", "frames 9", "key d up", "show", "touch Side Ice 0 1", "frames 5", "show");
 
         var velocities = Shown(output, "Unit").Select(line => Vector(line, "velocity")).ToArray();
         Assert.Equal(0, velocities[0].x);
@@ -88,7 +86,7 @@ public class JobTests
     [Fact]
     public void WaterStartsTheJetsAndLeavingStopsThem()
     {
-        string output = new Session().Run(level1.Concat(new[] { "enter JetBottom Water", "frames 2", "show", "frames 1000", "show", "exit JetBottom Water", "frames 2", "show" }).ToArray());
+        string output = new Session().PlayLevel1("enter JetBottom Water", "frames 2", "show", "frames 1000", "show", "exit JetBottom Water", "frames 2", "show");
 
         string[] unit = Shown(output, "Unit");
         Assert.EndsWith("gravity 0 drag 0.5", unit[0]);
@@ -101,8 +99,8 @@ public class JobTests
     [Fact]
     public void WindPushesMoreTheSquarerTheUnitStands()
     {
-        string upright = new Session().Run(level1.Concat(new[] { "enter Side Wind", "frames 10", "show" }).ToArray());
-        string tilted = new Session().Run(level1.Concat(new[] { "key d down", "frames 9", "key d up", "enter Side Wind", "frames 10", "show" }).ToArray());
+        string upright = new Session().PlayLevel1("enter Side Wind", "frames 10", "show");
+        string tilted = new Session().PlayLevel1("key d down", "frames 9", "key d up", "enter Side Wind", "frames 10", "show");
 
         float square = Vector(Shown(upright, "Unit").Single(), "velocity").x, slanted = Vector(Shown(tilted, "Unit").Single(), "velocity").x;
         Assert.Equal(1.8f, square, 2);
@@ -113,9 +111,9 @@ public class JobTests
     public void ZonesAndTheFollowCameraMoveTheCamera()
     {
         var zone = new Session { SettingsFile = "{\"Settings\": {\"cameraSpeed\": 10}}" };
-        string zoned = zone.Run(level1.Concat(new[] { "enter Side CameraZone", "frames 48", "show", "frames 200", "show" }).ToArray());
+        string zoned = zone.PlayLevel1("enter Side CameraZone", "frames 48", "show", "frames 200", "show");
         var follow = new Session { SettingsFile = "{\"Settings\": {\"followCamera\": true, \"fov\": 4}}" };
-        string followed = follow.Run(level1.Concat(new[] { "frames 100", "show" }).ToArray());
+        string followed = follow.PlayLevel1("frames 100", "show");
 
         string[] camera = Shown(zoned, "Camera");
         Assert.Equal(10, System.MathF.Sqrt(System.MathF.Pow(Vector(camera[0], "Camera").x, 2) + System.MathF.Pow(Vector(camera[0], "Camera").y, 2)), 0);
@@ -127,7 +125,7 @@ public class JobTests
     [Fact]
     public void LevelCameraIsFittedTo16By9()
     {
-        string output = new Session().Run(new[] { "screen 1000 1000" }.Concat(level1).Concat(new[] { "frames 1", "show", "key escape down", "key escape up", "click Menu", "screen 2520 1080", "click Levels", "click Level1", "frames 1", "show" }).ToArray());
+        string output = new Session().Run("screen 1000 1000", "click Levels", "click Level1", "frames 1", "show", "key escape down", "key escape up", "click Menu", "screen 2520 1080", "click Levels", "click Level1", "frames 1", "show");
 
         string[] camera = Shown(output, "Camera");
         Assert.EndsWith("rect (x:0.00, y:0.22, width:1.00, height:0.56)", camera[0]);
@@ -137,10 +135,10 @@ public class JobTests
     [Fact]
     public void PauseStopsTimeAndCountsAndResumes()
     {
-        string output = new Session().Run(level1.Concat(new[] { "key escape down", "key escape up", "show", "click Settings", "show", "click SettingsBack", "show", "click Resume", "show",
-            "key escape down", "key escape up", "key escape down", "key escape up", "enter Side EndZone", "frames 2", "show" }).ToArray());
+        string output = new Session().PlayLevel1("key escape down", "key escape up", "show", "click Settings", "show", "click SettingsBack", "show", "click Resume", "show",
+            "key escape down", "key escape up", "key escape down", "key escape up", "enter Side EndZone", "frames 2", "show");
 
-        string[] scene = output.Split('\n').Where(line => line.StartsWith("scene")).ToArray();
+        string[] scene = Scenes(output);
         Assert.Contains("timeScale 0 cursor True", scene[0]);
         Assert.Equal(scene[0].Substring(0, 18), scene[1].Substring(0, 18));
         Assert.Equal(2, Shown(output, "PauseMenu").Length);
@@ -152,15 +150,15 @@ public class JobTests
     [Fact]
     public void RestartPutsTheUnitBackAndClearsTheRun()
     {
-        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 9", "key d up", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground",
+        string output = new Session().PlayLevel1("key d down", "frames 9", "key d up", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground",
             "enter Side EndZone", "frames 10", "key escape down", "key escape up", "key r down", "key r up", "show",
-            "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "show", "frames 60", "enter Side EndZone", "frames 2", "show" }).ToArray());
+            "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "show", "frames 60", "enter Side EndZone", "frames 2", "show");
 
         string[] unit = Shown(output, "Unit");
         Assert.Equal(0, Angle(unit[0]));
         Assert.InRange(Vector(unit[0], "Unit").y, -0.05f, 0);
         Assert.InRange(Vector(unit[0], "velocity").y, -0.4f, 0);
-        Assert.Contains("timeScale 1", output.Split('\n').First(line => line.StartsWith("scene")));
+        Assert.Contains("timeScale 1", Scenes(output)[0]);
         Assert.Contains("EndFace animator: trigger Reset", output);
         // The multiplier is back to 1, so the next hit pushes with 2 bump powers; three frames of gravity pass.
         Assert.Equal(4, Vector(unit[1], "velocity").y - Vector(unit[0], "velocity").y + 3 * 9.81f * 0.02f, 1);
@@ -171,7 +169,7 @@ public class JobTests
     [Fact]
     public void EndZoneCompletesTheLevelOnce()
     {
-        string output = new Session().Run(level1.Concat(new[] { "frames 10", "enter Side EndZone", "frames 2", "enter BumperTop EndZone", "touch BumperBottom Ground 0 1", "show", "frames 48", "show", "click NextLevel", "frames 2", "show", "enter Side EndZone", "frames 2", "click StatsMenu", "show" }).ToArray());
+        string output = new Session().PlayLevel1("frames 10", "enter Side EndZone", "frames 2", "enter BumperTop EndZone", "touch BumperBottom Ground 0 1", "show", "frames 48", "show", "click NextLevel", "frames 2", "show", "enter Side EndZone", "frames 2", "click StatsMenu", "show");
 
         int[] shows = Regex.Matches(output, "^scene", RegexOptions.Multiline).Select(m => m.Index).ToArray();
         Assert.Contains("cursor True", output.Substring(shows[0], 60));
@@ -183,7 +181,7 @@ public class JobTests
         Assert.InRange(output.IndexOf("trigger Start"), shows[0], shows[1]);
         Assert.Contains("scene 3", output);
         Assert.Contains("Music plays Level2Music", output);
-        Assert.Contains("scene 1", output.Split('\n').Last(line => line.StartsWith("scene")));
+        Assert.Contains("scene 1", Scenes(output).Last());
     }
 
     [Fact]
@@ -192,7 +190,7 @@ public class JobTests
         string output = new Session().Run("click SpeedRun", "frames 10", "enter Side EndZone", "frames 10", "show", "key r down", "key r up", "frames 10", "show",
             "enter Side EndZone", "frames 10", "enter Side EndZone", "frames 2", "show", "click StatsMenu", "click Levels", "click Level1", "show", "enter Side EndZone", "frames 2", "show");
 
-        string[] scene = output.Split('\n').Where(line => line.StartsWith("scene")).ToArray();
+        string[] scene = Scenes(output);
         Assert.StartsWith("scene 3", scene[0]);
         Assert.StartsWith("scene 2", scene[1]);
         Assert.StartsWith("scene 3", scene[2]);
@@ -206,8 +204,8 @@ public class JobTests
     public void SettingsReachTheGameAndSettingsFile()
     {
         var game = new Session();
-        string output = game.Run(level1.Concat(new[] { "key escape down", "key escape up", "click Settings", "click Audio", "set MusicVolume 0", "click AudioBack", "click Gameplay",
-            "set RotateSpeed 12", "set FollowCamera true", "set FOV 4", "set CursorRotation true", "set BumperHue 180", "show", "click GameplayBack", "click SettingsBack" }).ToArray());
+        string output = game.PlayLevel1("key escape down", "key escape up", "click Settings", "click Audio", "set MusicVolume 0", "click AudioBack", "click Gameplay",
+            "set RotateSpeed 12", "set FollowCamera true", "set FOV 4", "set CursorRotation true", "set BumperHue 180", "show", "click GameplayBack", "click SettingsBack");
         string saved = game.SettingsFile;
         string next = game.Run("click Settings", "click Gameplay", "show", "click GameplayBack", "click Reset", "click Gameplay", "show");
 
@@ -245,8 +243,8 @@ public class JobTests
     {
         var game = new Session();
         game.Run("click Settings", "click Controls", "rebind Move 1 j", "click ControlsBack", "click SettingsBack");
-        string output = game.Run(level1.Concat(new[] { "rebind Restart 0 t", "key escape down", "key escape up", "key escape down", "key escape up",
-            "key j down", "frames 9", "key j up", "show" }).ToArray());
+        string output = game.PlayLevel1("rebind Restart 0 t", "key escape down", "key escape up", "key escape down", "key escape up",
+            "key j down", "frames 9", "key j up", "show");
         string labels = game.Run("click Settings", "click Controls", "show");
 
         Assert.Equal(30, Angle(Shown(output, "Unit").Single()));
@@ -260,8 +258,8 @@ public class JobTests
     public void TimerShowsTheRunTimeWhileItIsOn()
     {
         var game = new Session { SettingsFile = "{\"Settings\": {\"showTimer\": true}}" };
-        string on = game.Run(level1.Concat(new[] { "frames 50", "show", "enter Side EndZone", "frames 50", "show" }).ToArray());
-        string off = new Session().Run(level1.Concat(new[] { "frames 49", "show" }).ToArray());
+        string on = game.PlayLevel1("frames 50", "show", "enter Side EndZone", "frames 50", "show");
+        string off = new Session().PlayLevel1("frames 49", "show");
 
         string[] timer = Shown(on, "Timer");
         Assert.EndsWith("text \"1.00\"", timer[0]);

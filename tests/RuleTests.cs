@@ -6,8 +6,6 @@ using static Session;
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
 public class RuleTests
 {
-    private static readonly string[] level1 = { "click Levels", "click Level1" };
-
     private static int[] BumpsBetweenShows(string output) =>
         Regex.Split(output, "^scene", RegexOptions.Multiline).SkipLast(1).Select(part => Regex.Matches(part, @"Sfx\d plays").Count).ToArray();
 
@@ -28,8 +26,8 @@ public class RuleTests
     [Fact]
     public void BumpCooldownsSpaceTheBouncesOfAHeldContact()
     {
-        string output = new Session().Run(level1.Concat(new[] { "frames 50", "show", "touch BumperBottom Ground 0 1", "frames 19", "untouch BumperBottom Ground", "show",
-            "frames 10", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "touch BumperTop Ice 0 -1", "untouch BumperTop Ice", "show" }).ToArray());
+        string output = new Session().PlayLevel1("frames 50", "show", "touch BumperBottom Ground 0 1", "frames 19", "untouch BumperBottom Ground", "show",
+            "frames 10", "touch BumperBottom Ground 0 1", "untouch BumperBottom Ground", "touch BumperTop Ice 0 -1", "untouch BumperTop Ice", "show");
 
         // The same collider waits 0.1 s, any other 0.05 s.
         Assert.Equal(new[] { 0, 4, 1 }, BumpsBetweenShows(output));
@@ -38,11 +36,11 @@ public class RuleTests
     [Fact]
     public void IceBouncesOnlySquareHitsAndNotWhileOnIce()
     {
-        string output = new Session().Run(level1.Concat(new[] { "key d down", "frames 22", "key d up", "frames 30", "show",
+        string output = new Session().PlayLevel1("key d down", "frames 22", "key d up", "frames 30", "show",
             "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "key a down", "frames 22", "key a up", "show",
             "touch BumperBottom Ice 0 1", "frames 2", "untouch BumperBottom Ice", "frames 10", "show",
             "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "frames 60", "show",
-            "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "show" }).ToArray());
+            "touch BumperBottom Ice 0 1", "untouch BumperBottom Ice", "show");
 
         Assert.Equal(new[] { 0, 0, 1, 0, 1 }, BumpsBetweenShows(output));
     }
@@ -50,8 +48,8 @@ public class RuleTests
     [Fact]
     public void JetsStayOnWhileEitherIsInWater()
     {
-        string output = new Session().Run(level1.Concat(new[] { "enter JetBottom Water", "enter JetTop Water", "frames 2", "exit JetBottom Water", "frames 2", "show",
-            "exit JetTop Water", "frames 2", "show" }).ToArray());
+        string output = new Session().PlayLevel1("enter JetBottom Water", "enter JetTop Water", "frames 2", "exit JetBottom Water", "frames 2", "show",
+            "exit JetTop Water", "frames 2", "show");
 
         string[] unit = Shown(output, "Unit");
         Assert.EndsWith("gravity 0 drag 0.5", unit[0]);
@@ -64,7 +62,7 @@ public class RuleTests
     {
         string output = new Session().Run("click Levels", "click Level2", "enter Side EndZone", "frames 2", "show", "click NextLevel", "frames 2", "show");
 
-        Assert.Equal(new[] { "scene 3", "scene 3" }, output.Split('\n').Where(line => line.StartsWith("scene")).Select(line => line.Substring(0, 7)));
+        Assert.Equal(new[] { "scene 3", "scene 3" }, Scenes(output).Select(line => line.Substring(0, 7)));
         Assert.Single(Shown(output, "RunStatsPanel"));
         Assert.Contains("trigger Reset", output);
     }

@@ -34,6 +34,12 @@ public sealed class Session
         return output;
     }
 
+    /// <summary>Runs the commands after choosing level 1 from the menu.</summary>
+    public string PlayLevel1(params string[] commands) => Run(new[] { "click Levels", "click Level1" }.Concat(commands).ToArray());
+
+    /// <summary>The lines that `show` printed first, with the scene, time and cursor, in order.</summary>
+    public static string[] Scenes(string output) => output.Split('\n').Where(line => line.StartsWith("scene")).ToArray();
+
     /// <summary>The lines that `show` printed for one object, in order.</summary>
     public static string[] Shown(string output, string name) =>
         output.Split('\n').Where(line => line.StartsWith("  " + name + " ")).ToArray();
