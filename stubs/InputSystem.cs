@@ -8,12 +8,12 @@ using System.Text.Json;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    public enum InputActionPhase { Started, Performed, Canceled }
 
     public class InputBinding
     {
         public string name, path, action, overridePath;
-        public bool isComposite, isPartOfComposite;
+        public bool isComposite;
         public string effectivePath => overridePath ?? path;
     }
 

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public enum ForceMode2D { Force, Impulse }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum RigidbodyType2D { Dynamic, Kinematic }
 
     public class Rigidbody2D : Component
     {
