@@ -87,7 +87,7 @@ namespace UnityEngine
         {
             public Collider2D a, b;
             public Vector2 normal;
-            public bool trigger, reported = true, entered;
+            public bool trigger, reported, entered;
         }
 
         private static readonly List<Contact> contacts = new();
@@ -98,18 +98,21 @@ namespace UnityEngine
         /// </summary>
         public static void Begin(Collider2D a, Collider2D b, bool trigger, Vector2 normal = default)
         {
-            Contact contact = contacts.FirstOrDefault(c => c.a == a && c.b == b || c.a == b && c.b == a);
+            Contact contact = Between(a, b).FirstOrDefault();
             if (contact == null)
-                contacts.Add(new Contact { a = a, b = b, normal = normal, trigger = trigger });
-            else
-                contact.reported = true;
+                contacts.Add(contact = new Contact { a = a, b = b, trigger = trigger });
+            contact.reported = true;
+            contact.normal = contact.a == a ? normal : -normal;
         }
 
         public static void End(Collider2D a, Collider2D b)
         {
-            foreach (Contact contact in contacts.Where(c => c.a == a && c.b == b || c.a == b && c.b == a))
+            foreach (Contact contact in Between(a, b))
                 contact.reported = false;
         }
+
+        private static IEnumerable<Contact> Between(Collider2D a, Collider2D b) =>
+            contacts.Where(c => c.a == a && c.b == b || c.a == b && c.b == a);
 
         internal static void EndAll(Collider2D collider)
         {
