@@ -44,6 +44,7 @@ public class MenuManager : Singleton<MenuManager>
     /// </summary>
     public void SpeedRunMode()
     {
+        SingletonDDOL<GameManager>.instance.runStats.pauseCount = 0;
         SingletonDDOL<GameManager>.instance.runStats.isComplete = false;
         SingletonDDOL<GameManager>.instance.isOnSpeedRunMode = true;
         SceneManager.LoadScene(2);

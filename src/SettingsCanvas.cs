@@ -68,8 +68,8 @@ public class SettingsCanvas : MonoBehaviour
         userCursorToggle.onValueChanged.AddListener(OnInputChange);
         rotateSpeedSlider.onValueChanged.AddListener(OnRotateSpeedChange);
 
-        // Back-button listeners on the sub-panels are added on every enable but not cleared in
-        // OnDisable, so they pile up across re-enables.
+        // Back-button listeners on the sub-panels are added on every enable and cleared in
+        // OnDisable.
         foreach (Button button in panelBackButtons)
         {
             button.onClick.AddListener(BackToSettingsSelection);
@@ -94,6 +94,10 @@ public class SettingsCanvas : MonoBehaviour
     
     private void OnDisable()
     {
+        audioButton.onClick.RemoveAllListeners();
+        gameplayButton.onClick.RemoveAllListeners();
+        controlsButton.onClick.RemoveAllListeners();
+
         musicSlider.onValueChanged.RemoveAllListeners();
         sfxSlider.onValueChanged.RemoveAllListeners();
 
@@ -105,6 +109,11 @@ public class SettingsCanvas : MonoBehaviour
         sideHueSlider.onValueChanged.RemoveAllListeners();
         userCursorToggle.onValueChanged.RemoveAllListeners();
         rotateSpeedSlider.onValueChanged.RemoveAllListeners();
+
+        foreach (Button button in panelBackButtons)
+        {
+            button.onClick.RemoveAllListeners();
+        }
 
         backButton.onClick.RemoveAllListeners();
     }

@@ -198,6 +198,11 @@ public class JobTests
         Assert.Equal(2, time.Length);
         Assert.EndsWith("text \"0.48\"", time[0]);
         Assert.EndsWith("text \"0.04\"", time[1]);
+
+        // A pause from an earlier level is not counted in the run.
+        string afterPause = new Session().PlayLevel1("key escape down", "key escape up", "click Menu", "frames 2", "click SpeedRun", "frames 2",
+            "enter Side EndZone", "frames 2", "enter Side EndZone", "frames 2", "show");
+        Assert.EndsWith("text \"0\"", Shown(afterPause, "PauseCount").Single());
     }
 
     [Fact]
