@@ -57,15 +57,15 @@ public class Unit : MonoBehaviour
     {
         // Hue settings are in degrees and are mapped to 0–1, so 180 becomes 0.5. Saturation and
         // value are fixed per part.
-        Color newColor = Color.HSVToRGB(SingletonDDOL<GameManager>.instance.settings.bumperHue / (float)360, 0.28f, 0.99f);
+        Color newColor = Color.HSVToRGB(SingletonDDOL<GameManager>.instance.settings.bumperHue / 360, 0.28f, 0.99f);
         newColor.a = 1;
         bumperRenderers[0].color = newColor;
 
-        Color newColor2 = Color.HSVToRGB(SingletonDDOL<GameManager>.instance.settings.bumperHue / (float)360, 0.28f, 0.99f);
+        Color newColor2 = Color.HSVToRGB(SingletonDDOL<GameManager>.instance.settings.bumperHue / 360, 0.28f, 0.99f);
         newColor2.a = 1;
         bumperRenderers[1].color = newColor2;
 
-        Color newColor3 = Color.HSVToRGB(SingletonDDOL<GameManager>.instance.settings.sideHue / (float)360, 0.21f, 0.86f);
+        Color newColor3 = Color.HSVToRGB(SingletonDDOL<GameManager>.instance.settings.sideHue / 360, 0.21f, 0.86f);
         newColor3.a = 1;
         sideRenderer.color = newColor3;
     }
