@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 using static Session;
 
-/// <summary>One test a job of shared/PLAN.md, each through the start on typed commands.</summary>
+/// <summary>One test a job of the game, each through the start on typed commands.</summary>
 public class JobTests
 {
     [Fact]
